@@ -72,11 +72,10 @@ namespace Qualevex.RemoteInterfaceFactory
             return (T)comp;
         }
 
-        private object CreateRemoteObject(Type T)
+        private object CreateRemoteObject(Type type)
         {
             string url;
-            string rem_interface_type = T.ToString() + ".rem";
-            Type type = T;
+            string rem_interface_type = type.ToString() + ".rem";
             // convert t in a String 
             url = "tcp://" + addr + ":" + port + "/" + rem_interface_type;
             // register the IF (running on the Server) as a valid type on the client
