@@ -90,10 +90,8 @@ namespace Qualevex.RemoteInterfaceFactory
                 DebugMsg("The type of the message sink is " + newsink.GetType().ToString());
             }
 
-            var objetTyp = type.GetConstructor(Type.EmptyTypes);
-            Object obj = objetTyp.Invoke(null);
-
-            return obj;
+            var constructor = type.GetConstructor(Type.EmptyTypes);
+            return constructor.Invoke(null);
         }
 
         public string GetLastError()
