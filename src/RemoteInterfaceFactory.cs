@@ -41,7 +41,6 @@ namespace Qualevex.RemoteInterfaceFactory
 
         public T CreateRemoteInterface<T>(Type ifType) where T : ComponentIF
         {
-            ComponentIF comp ;
             string rem_interface_type = ifType.ToString() + ".rem";
             Type type = ifType;
             string url;
@@ -67,9 +66,7 @@ namespace Qualevex.RemoteInterfaceFactory
             }
 
             // get the interface (interface itself is derivided from MarshalByRef object and can "be passed" to the server !!) via the cleint channel
-            comp = (ComponentIF)Activator.GetObject(type, url);
-
-            return (T)comp;
+            return (T)Activator.GetObject(type, url);
         }
 
         private object CreateRemoteObject(Type type)
